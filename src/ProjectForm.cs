@@ -1103,12 +1103,14 @@ namespace NppPluginNET
         }
 
         /// <summary>
-        /// Fills the info pane for t. Path, type, date and size are written only when the item
-        /// exists on disk, so for a missing item those rows keep their previous values.
+        /// Fills the info pane for t. Date and size are written only when the item exists on disk,
+        /// so they are empty for a missing item.
         /// </summary>
         private void _PopulateFileInfoView(TreeNode t)
         {
             m_infoName = t.Text;
+            m_infoDate = String.Empty;
+            m_infoSize = String.Empty;
 
             if (t.Tag is ProjectFile)
             {
@@ -1767,14 +1769,17 @@ namespace NppPluginNET
                     if (!sameFilePath || MessageBox.Show("The source path exists in the destination. Overwrite?",
                         "Confirm?", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     {
-                        //Move source to new global location
-                        if (parentsPfLvl)
-                            ((ProjectFile)parent.Tag).ProjectFileItems.Remove(pi);
-                        else
-                            ((ProjectFileItem)parent.Tag).Items.Remove(pi);
+                        //Move source to new global location; a copy leaves it where it is
+                        if (move)
+                        {
+                            if (parentsPfLvl)
+                                ((ProjectFile)parent.Tag).ProjectFileItems.Remove(pi);
+                            else
+                                ((ProjectFileItem)parent.Tag).Items.Remove(pi);
 
-                        onode.Remove();
-                        _SaveProjectFile(parent);
+                            onode.Remove();
+                            _SaveProjectFile(parent);
+                        }
 
                         if (pi.FileType == ProjectFileType.Directory)
                         {
@@ -1882,10 +1887,9 @@ namespace NppPluginNET
                     _SaveProjectFile(t);
             }
 
-            // Removing from c_Tree.Nodes is enough for nested nodes too, because
-            // TreeNodeCollection.Remove detaches the node from whichever parent holds it.
+            // TreeNode.Remove detaches the node from whichever parent holds it.
             if (dotree)
-                c_Tree.Nodes.Remove(t);
+                t.Remove();
 
             m_infoName = String.Empty;
             m_infoPath = String.Empty;
@@ -1993,6 +1997,7 @@ namespace NppPluginNET
                     foreach (var t in m_selected)
                     {
                         isProj = (t.Tag is ProjectFile);
+                        goforth = true;
 
                         if (is_delete)
                         {
@@ -2001,8 +2006,6 @@ namespace NppPluginNET
                                 cont = "Could not remove " + (t.Tag is ProjectFile ? ((ProjectFile)t.Tag).FilePath :
                                     ((ProjectFileItem)t.Tag).FilePath) + " from disk." + Environment.NewLine +
                                     " Continue with removal from project?";
-                                // goforth is not reset between items. After the user declines
-                                // once, every later item in the selection is kept as well.
                                 goforth = (MessageBox.Show(cont, cap, btns) == DialogResult.Yes);
                             }
                         }
@@ -2660,11 +2663,11 @@ namespace NppPluginNET
         {
             FileSystemWatcher fs = (FileSystemWatcher)sender;
             // Format arguments: {0} is the line break, {1} is the watched path rebuilt from Path
-            // and Filter, and {2} is the error arguments.
+            // and Filter, and {2} is the exception's message.
             string m = "There was an internal error while monitoring {1} for changes.{0}Error: {2}{0}Monitoring of file disabled.";
             fs.EnableRaisingEvents = false;
 
-            MessageBox.Show(String.Format(m, Environment.NewLine, Path.Combine(fs.Path, fs.Filter), e));
+            MessageBox.Show(String.Format(m, Environment.NewLine, Path.Combine(fs.Path, fs.Filter), e.GetException().Message));
         }
 
         /// <summary>
@@ -3690,10 +3693,9 @@ namespace NppPluginNET
 
         private void c_MenuCopyAll_Click(object sender, EventArgs e)
         {
-            // The first line starts with the name without a label, and every non-empty row,
-            // including the name again, is then added as "Label: value". For example, "a.txtFile
-            // Name: a.txt" is followed by the Full Path line.
-            string text = m_infoName;
+            // The name stands on its own first line, and every non-empty row, including the name
+            // again, is then added as "Label: value".
+            string text = m_infoName + Environment.NewLine;
 
             for (int i = 0; i < c_ListViewInfo.Items.Count; ++i)
             {
@@ -3801,9 +3803,7 @@ namespace NppPluginNET
 
         private void c_ButtonCollapseSelected_Click(object sender, EventArgs e)
         {
-            // Passes chld=true, while the Collapse All menu item passes false. The collapse button
-            // therefore matches the Collapse Children menu item, not Collapse All.
-            _ExpandCollapseSelectedNode(false, true);
+            _ExpandCollapseSelectedNode(false, false);
         }
 
         private void c_ButtonOpen_Click(object sender, EventArgs e)

@@ -543,9 +543,10 @@ namespace NppPluginNET
 					    {
 						    if(whole_word)
 						    {
-							    // Only plain spaces count as word boundaries. "a foo b" matches
-							    // "foo", but "foo," or a tab before it does not.
-							    if ((line.StartsWith(wcs + " ")) ||	// should find first word (search text first with tailing whitespace)
+							    // Only plain spaces count as word boundaries. "a foo b" and "foo"
+							    // alone match "foo", but "foo," or a tab before it does not.
+							    if ((line == wcs) ||
+							        (line.StartsWith(wcs + " ")) ||	// should find first word (search text first with tailing whitespace)
                                     (line.EndsWith(" " + wcs)) ||	// should find end word (search text last with leading whitespace)
 							        (line.Contains(" " + wcs + " ")))	// should find center word (search text surrounded by whitespace)
 								    results.Add(new SearchResult(path, i + 1, lines[i]));
