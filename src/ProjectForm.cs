@@ -1103,8 +1103,8 @@ namespace NppPluginNET
         }
 
         /// <summary>
-        /// Fills the info pane for t. Date and size are written only when the item exists on disk,
-        /// so they are empty for a missing item.
+        /// Fills the info pane for t. Date and size are cleared first, and a file's date and size
+        /// are written only when it exists on disk, so a missing item shows none.
         /// </summary>
         private void _PopulateFileInfoView(TreeNode t)
         {

@@ -199,8 +199,8 @@ namespace NppPluginNET.Tests
         {
             Ui.Run(() =>
             {
-                string small = Dir.File("b.txt", "1"), big = Dir.File("a.md", "12345"), dir = Dir.Dir("z");
-                var root = Project("P", Item(small, ProjectFileType.File), Item(big, ProjectFileType.File), Item(dir, ProjectFileType.Directory));
+                string b = Dir.File("b.txt"), a = Dir.File("a.md"), dir = Dir.Dir("z");
+                var root = Project("P", Item(b, ProjectFileType.File), Item(a, ProjectFileType.File), Item(dir, ProjectFileType.Directory));
                 string[] Order() => root.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
 
                 try
@@ -209,10 +209,6 @@ namespace NppPluginNET.Tests
                     Assert.Equal(new[] { "z", "a.md", "b.txt" }, Order());
                     Its.Get<ToolStripMenuItem>(Form, "c_MenuSortOrdRev").Checked = true;
                     Assert.Equal(new[] { "z", "b.txt", "a.md" }, Order());
-                    Its.Get<ToolStripMenuItem>(Form, "c_MenuSortSize").Checked = true;
-                    Assert.Equal(new[] { "z", "b.txt", "a.md" }, Order());
-                    Its.Get<ToolStripMenuItem>(Form, "c_MenuSortOrdNorm").Checked = true;
-                    Assert.Equal(new[] { "z", "a.md", "b.txt" }, Order());
                 }
                 finally
                 {

@@ -287,11 +287,6 @@ namespace NppPluginNET.Tests
         public static string ConfigDir;
         public static ProjectForm Docked;
 
-        public static IntPtr Editor
-        {
-            get { return s_editor.Handle; }
-        }
-
         public static void Load()
         {
             if (s_window != null)
