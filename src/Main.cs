@@ -16,7 +16,6 @@ namespace NppPluginNET
     {
         #region " Data "
         internal const string PluginName = "Project View";
-        private const int MAX_PATH = 260;
 
         private static int m_idProjectForm = 0;
         private static ProjectForm m_projectForm = null;
@@ -110,7 +109,7 @@ namespace NppPluginNET
             switch ((NppMsg)nc.code)
             {
                 case NppMsg.NPPN_BUFFERACTIVATED:
-                    var path = new StringBuilder(MAX_PATH);
+                    var path = new StringBuilder(Win32.MAX_PATH);
                     Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_GETFULLPATHFROMBUFFERID, nc.idFrom, path);
                     m_projectForm.BufferChanged(path.ToString());
                     break;

@@ -8,8 +8,8 @@ namespace NppPluginNET
     public static class PluginBase
     {
         #region " Data "
-        internal static NppData nppData;
-        internal static FuncItems funcItems = new FuncItems();
+        internal static NppData m_nppData;
+        internal static FuncItems m_funcItems = new FuncItems();
         #endregion
 
         #region " Properties "
@@ -20,7 +20,7 @@ namespace NppPluginNET
         {
             get
             {
-                return nppData._nppHandle;
+                return m_nppData._nppHandle;
             }
         }
 
@@ -33,7 +33,7 @@ namespace NppPluginNET
             {
                 int view;
                 Win32.SendMessage(Npp, NppMsg.NPPM_GETCURRENTSCINTILLA, 0, out view);
-                return (view == 0 ? nppData._scintillaMainHandle : nppData._scintillaSecondHandle);
+                return (view == 0 ? m_nppData._scintillaMainHandle : m_nppData._scintillaSecondHandle);
             }
         }
         #endregion
@@ -47,7 +47,7 @@ namespace NppPluginNET
             var item = new FuncItem();
             item._cmdID = index;
             item._itemName = commandName;
-            funcItems.Add(item, functionPointer, shortcut);
+            m_funcItems.Add(item, functionPointer, shortcut);
         }
         #endregion
     }

@@ -14,7 +14,6 @@ namespace NppPluginNET
     {
         #region " Data "
         private const string RecentFileName = "ProjectView.recent.txt";
-        private const int MAX_PATH = 260;
 
         private System.ComponentModel.IContainer components = null;
         private ListBox c_ListBoxRecent;
@@ -28,7 +27,7 @@ namespace NppPluginNET
         {
             InitializeComponent();
 
-            var dir = new StringBuilder(MAX_PATH);
+            var dir = new StringBuilder(Win32.MAX_PATH);
             Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_GETPLUGINSCONFIGDIR, new IntPtr(dir.Capacity), dir);
             m_file = Path.Combine(dir.ToString(), RecentFileName);
 

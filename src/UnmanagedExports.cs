@@ -21,14 +21,14 @@ namespace NppPluginNET
 
         public static void setInfo(NppData notepadPlusData)
         {
-            PluginBase.nppData = notepadPlusData;
+            PluginBase.m_nppData = notepadPlusData;
             Main.CommandMenuInit();
         }
 
         public static IntPtr getFuncsArray(ref int nbF)
         {
-            nbF = PluginBase.funcItems.Count;
-            return PluginBase.funcItems.NativePointer;
+            nbF = PluginBase.m_funcItems.Count;
+            return PluginBase.m_funcItems.NativePointer;
         }
 
         public static IntPtr messageProc(uint Message, IntPtr wParam, IntPtr lParam)

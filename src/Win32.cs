@@ -32,6 +32,7 @@ namespace NppPluginNET
         /// </summary>
         public static readonly IntPtr TREE_SCROLL_UP = new IntPtr(1);
 
+        public const int MAX_PATH = 260;
         public const int SW_SHOW = 5;
         public const uint SEE_MASK_INVOKEIDLIST = 0x0C;
 
