@@ -19,7 +19,6 @@ namespace NppPluginNET
 
         private static int m_idProjectForm = 0;
         private static ProjectForm m_projectForm = null;
-        private static IntPtr m_tbData = IntPtr.Zero;
         #endregion
 
         #region " Properties "
@@ -66,9 +65,9 @@ namespace NppPluginNET
                 tb.pszModuleName = Path.GetFileName(typeof(Main).Assembly.Location);
 
                 // Notepad++ reads the structure after the call too, so it is never freed.
-                m_tbData = Marshal.AllocHGlobal(Marshal.SizeOf(tb));
-                Marshal.StructureToPtr(tb, m_tbData, false);
-                Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_DMMREGASDCKDLG, 0, m_tbData);
+                IntPtr ptb = Marshal.AllocHGlobal(Marshal.SizeOf(tb));
+                Marshal.StructureToPtr(tb, ptb, false);
+                Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_DMMREGASDCKDLG, 0, ptb);
                 m_projectForm.IsDocked = true;
             }
             else if (m_projectForm.Visible)
