@@ -1856,8 +1856,8 @@ namespace NppPluginNET
 
         /// <summary>
         /// Detaches t from its parent's model list and optionally from the tree. Project roots
-        /// (level 0) have no parent list, so for them only the tree node is removed. The info pane
-        /// is always cleared.
+        /// (level 0) have no parent list, so for them the tree node is removed and their watcher
+        /// released. The info pane is always cleared.
         /// </summary>
         private void _RemoveNode(TreeNode t, bool dotree, bool save, bool is_delete)
         {
@@ -1871,6 +1871,16 @@ namespace NppPluginNET
                     ((ProjectFile)t.Parent.Tag).ProjectFileItems.Remove(pi);
                 else
                     ((ProjectFileItem)t.Parent.Tag).Items.Remove(pi);
+            }
+            else if (t != null && t.Tag is ProjectFile)
+            {
+                // A project root's watcher goes with it, so an unloaded project is not reported.
+                var fsw = m_watchers.Find(w => Path.Combine(w.Path, w.Filter) == ((ProjectFile)t.Tag).FilePath);
+                if (fsw != null)
+                {
+                    m_watchers.Remove(fsw);
+                    fsw.Dispose();
+                }
             }
 
             // The save walks up from t, which still has its parent at this point. That is why
@@ -2019,10 +2029,9 @@ namespace NppPluginNET
                     _ClearSelected();
                 }
             }
-            else
+            else if (c_Tree.SelectedNode != null)
             {
-                // Assumes a selected node exists. Callers reach this from the toolbar, the menu or
-                // the Delete key while a node is selected.
+                // The selected node. With none, as in an empty tree, nothing is removed.
                 TreeNode n = c_Tree.SelectedNode;
 
                 isProj = (n.Tag is ProjectFile);
@@ -3071,12 +3080,14 @@ namespace NppPluginNET
 
         /// <summary>
         /// Marks a drag in progress before DoDragDrop. DoDragDrop blocks until the drop ends, and
-        /// selection changes in between are ignored.
+        /// selection changes in between are ignored. The mark is cleared when it returns, also
+        /// for a drag released outside the tree or cancelled.
         /// </summary>
         private void c_Tree_ItemDrag(object sender, ItemDragEventArgs e)
         {
             m_isdrag = true;
             DoDragDrop(e.Item, DragDropEffects.Copy | DragDropEffects.Move);
+            m_isdrag = false;
         }
 
         /// <summary>

@@ -202,6 +202,7 @@ namespace NppPluginNET
             {
                 c_TextBoxFile.Text = sfd.FileName;
             }
+            sfd.Dispose();
         }
 
         /// <summary>

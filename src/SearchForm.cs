@@ -115,8 +115,11 @@ namespace NppPluginNET
 			   (this._thread != null && this._thread.ThreadState == System.Threading.ThreadState.Running) )
 			{
 				this._stopreq = true;
-				// Waits up to one second for the worker to notice _stopreq, then aborts it.
-				if (!this._thread.Join(1000)) // give the thread 1 seconds to stop
+				// Waits up to one second for the worker to notice _stopreq, then aborts it. Messages
+				// are pumped meanwhile, so a worker waiting in Invoke on this thread can finish.
+				for (int i = 0; i < 100 && !this._thread.Join(10); i++) // give the thread 1 seconds to stop
+					Application.DoEvents();
+				if (this._thread.IsAlive)
                     this._thread.Abort();
 				// Resets the controls at once, because an aborted worker never reaches its own
 				// _Complete call.
@@ -393,9 +396,10 @@ namespace NppPluginNET
 					}
 					catch(Exception ex)
 					{
-						// An exception aborts only the current root. The remaining roots are still
-						// searched and _Complete still runs.
+						// An exception aborts only the current root and is shown to the user. The
+						// remaining roots are still searched and _Complete still runs.
 						Console.Error.WriteLine(ex.ToString());
+						this.BeginInvoke((MethodInvoker)delegate { MessageBox.Show(this, ex.Message, "Search error", MessageBoxButtons.OK); });
 					}
 				}
 			}
@@ -502,7 +506,7 @@ namespace NppPluginNET
                         l = _Idx2Ln(text, match.Index);
                         // The hit is reported on the line where the match starts, as a one-based
                         // number.
-                        s = new SearchResult(path, l + 1, lines[l]);
+                        s = new SearchResult(path, l + 1, l < lines.Length ? lines[l] : string.Empty);
                         if (!results.Contains(s))
                             results.Add(s);
                     }
@@ -739,7 +743,10 @@ namespace NppPluginNET
         private void c_MenuClearResults_Click(object sender, EventArgs e)
         {
             this.c_TreeViewResults.Nodes.Clear();
-            // After clearing, no root exists until the next Start creates one.
+            // After clearing, no root exists until the next Start creates one. A running search
+            // keeps its root and count, which it still fills and completes.
+            if (this._run)
+                return;
             this._search = null;
             this._scount = 0;
         }

@@ -106,7 +106,12 @@ namespace NppPluginNET
                 {
                     // Null is always at the end
                     if (xnull)
+                    {
+                        // Only x lacks an item here; mirrors the case below.
+                        if (!ynull)
+                            return (py.FileType == ProjectFileType.None ? -1 : 1);
                         break;
+                    }
                     else if (ynull)
                     {
                         // Only y lacks an item here; x goes after y if its own type is None,

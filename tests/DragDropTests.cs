@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using System.Reflection;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -137,6 +139,26 @@ namespace NppPluginNET.Tests
                 Its.Call(Form, "c_Tree_DragOver", Tree, new DragEventArgs(drag, 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move));
 
                 Assert.True(v.IsExpanded);
+            });
+        }
+
+        [Fact]
+        public void ACancelledDragLeavesTheTreeSelectingOnMouseDown()
+        {
+            Ui.Run(() =>
+            {
+                var root = Project("P", Item("V", ProjectFileType.Virtual), Item("W", ProjectFileType.Virtual));
+                var v = Find(root, "V");
+                Select(Find(root, "W"));
+
+                // An Escape waiting in the queue cancels the drag as soon as it starts.
+                var msg = typeof(Control).Assembly.GetType("System.Windows.Forms.Msg");
+                typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("PostMessage", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public,
+                    null, new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null).Invoke(null, new object[] { Tree.Handle, Enum.ToObject(msg, 0x100), new IntPtr((int)Keys.Escape), IntPtr.Zero });
+                Its.Call(Form, "c_Tree_ItemDrag", Tree, new ItemDragEventArgs(MouseButtons.Left, Find(root, "W")));
+
+                Its.Call(Form, "c_Tree_MouseDown", Tree, new MouseEventArgs(MouseButtons.Left, 1, v.Bounds.X + 2, v.Bounds.Y + 2, 0));
+                Assert.Same(v, Tree.SelectedNode);
             });
         }
     }

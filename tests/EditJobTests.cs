@@ -94,6 +94,9 @@ namespace NppPluginNET.Tests
                     Its.Click(Form, "c_ButtonRemove_Click");
                 Assert.Empty(Tree.Nodes);
                 Assert.True(File.Exists(((ProjectFile)root.Tag).FilePath));
+
+                // With nothing left to select, Delete removes nothing.
+                Key(Keys.Delete);
             });
         }
 

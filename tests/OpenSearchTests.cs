@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -71,12 +72,13 @@ namespace NppPluginNET.Tests
             });
         }
 
-        SearchForm StartSearch(TreeNode n, string text)
+        SearchForm StartSearch(TreeNode n, string text, bool regex = false)
         {
             Select(n);
             Its.Click(Form, "c_ButtonSearch_Click");
             var sf = Its.Get<SearchForm>(Form, "m_srchfrm");
             Its.Get<TextBox>(sf, "c_TextBoxFind").Text = text;
+            Its.Get<CheckBox>(sf, "c_CheckBoxUseRegEx").Checked = regex;
             Its.Click(sf, "c_ButtonOK_Click");
             return sf;
         }
@@ -119,13 +121,23 @@ namespace NppPluginNET.Tests
                 string a = Dir.File("a.txt", "find");
                 var sf = StartSearch(Project("P", Item(a, ProjectFileType.File)), "find");
 
-                // The search waits for this thread at its first file, so it is still running.
+                // The search waits for this thread at its first file, so it is still running, and
+                // Cancel lets it finish without waiting out the worker.
                 Assert.True(SpinWait.SpinUntil(() => sf.IsRunning, 5000));
+                var time = Stopwatch.StartNew();
                 Its.Click(sf, "c_ButtonCancel_Click");
+                Assert.InRange(time.ElapsedMilliseconds, 0, 900);
 
                 Assert.False(sf.IsRunning);
                 Assert.Equal("Close", Its.Get<Button>(sf, "c_ButtonCancel").Text);
                 Assert.Equal("Search: find (0 results)", Its.Get<TreeView>(sf, "c_TreeViewResults").Nodes[0].Text);
+
+                // Results cleared while a search runs leave it to finish.
+                Its.Click(sf, "c_ButtonOK_Click");
+                Assert.True(SpinWait.SpinUntil(() => sf.IsRunning, 5000));
+                Its.Click(sf, "c_MenuClearResults_Click");
+                Assert.True(Ui.WaitFor(() => !sf.IsRunning));
+                Assert.Equal("Close", Its.Get<Button>(sf, "c_ButtonCancel").Text);
                 sf.Dispose();
             });
         }
@@ -145,7 +157,16 @@ namespace NppPluginNET.Tests
                 Assert.Equal(new[] { 3 }, Lines(Its.Call(sf, "_SearchText", f, "f?o*t", false, true, false)));
                 Assert.Empty(Lines(Its.Call(sf, "_SearchRegex", f, "ba.r", false, false)));
                 Assert.Equal(new[] { 5 }, Lines(Its.Call(sf, "_SearchRegex", f, "ba.r", false, true)));
+                // A match after the last line break is on the empty line that follows it.
+                Assert.Equal(new[] { 1, 2 }, Lines(Its.Call(sf, "_SearchRegex", Dir.File("n.txt", "x\n"), "$", false, false)));
                 sf.Dispose();
+
+                // An expression that is not valid is reported.
+                using (var d = new Dialogs(Dialogs.Reply("Search error", DialogResult.OK)))
+                {
+                    StartSearch(Project("P", Item(f, ProjectFileType.File)), "(", true);
+                    Assert.True(Ui.WaitFor(() => d.Pending == 0));
+                }
             });
         }
     }
