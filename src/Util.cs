@@ -496,7 +496,7 @@ namespace NppPluginNET
         {
             if ((pt.Y + 20) > t.Height)
             {
-                Win32.SendMessage(t.Handle, WM_VSCROLL, Win32.TREE_SCROLL_UP, IntPtr.Zero);
+                Win32.SendMessage(t.Handle, WM_VSCROLL, Win32.SB_LINEDOWN, IntPtr.Zero);
             }
             else if (pt.Y < 20)
                 Win32.SendMessage(t.Handle, WM_VSCROLL, IntPtr.Zero, IntPtr.Zero);
@@ -511,7 +511,7 @@ namespace NppPluginNET
 
             if ((pt.Y + 20) > t.Height)
             {
-                Win32.SendMessage(t.Handle, WM_VSCROLL, Win32.TREE_SCROLL_UP, IntPtr.Zero);
+                Win32.SendMessage(t.Handle, WM_VSCROLL, Win32.SB_LINEDOWN, IntPtr.Zero);
             }
             else if (pt.Y < 20)
                 Win32.SendMessage(t.Handle, WM_VSCROLL, IntPtr.Zero, IntPtr.Zero);

@@ -27,10 +27,10 @@ namespace NppPluginNET
 
         #region " Data "
         /// <summary>
-        /// The WM_VSCROLL wParam sent near the bottom edge of the tree: SB_LINEDOWN, which scrolls
-        /// the view down one line (SB_LINEUP is zero).
+        /// The WM_VSCROLL wParam sent near the bottom edge of the tree, which scrolls the view down
+        /// one line (SB_LINEUP is zero).
         /// </summary>
-        public static readonly IntPtr TREE_SCROLL_UP = new IntPtr(1);
+        public static readonly IntPtr SB_LINEDOWN = new IntPtr(1);
 
         public const int MAX_PATH = 260;
         public const int SW_SHOW = 5;
