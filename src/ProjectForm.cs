@@ -2883,7 +2883,7 @@ namespace NppPluginNET
             m_isdrag = true;
             if (e.Data.GetDataPresent("System.Windows.Forms.TreeNode", false))
             {
-                e.Effect = ((e.KeyState & 8) == 8) ? DragDropEffects.Copy : DragDropEffects.Move;
+                e.Effect = ((e.KeyState & Util.CTRL_KEY) == Util.CTRL_KEY) ? DragDropEffects.Copy : DragDropEffects.Move;
                 return;
             }
             e.Effect = DragDropEffects.Link;
@@ -3101,7 +3101,7 @@ namespace NppPluginNET
             if (e.Data.GetDataPresent(typeof(TreeNode)))
             {
                 m_drag_dragging = (TreeNode)e.Data.GetData(typeof(TreeNode));
-                e.Effect = ((e.KeyState & 8) == 8) ? DragDropEffects.Copy : DragDropEffects.Move;
+                e.Effect = ((e.KeyState & Util.CTRL_KEY) == Util.CTRL_KEY) ? DragDropEffects.Copy : DragDropEffects.Move;
             }
 
             m_drag_pt = c_Tree.PointToClient(Control.MousePosition);

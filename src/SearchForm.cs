@@ -231,7 +231,7 @@ namespace NppPluginNET
 		{
             // Open file
             if (System.IO.File.Exists(path))
-                Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_DOOPEN, 260, path);
+                Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_DOOPEN, Win32.MAX_PATH, path);
             else
                 MessageBox.Show(string.Format("Could not find path {0}", path), "Path not found", MessageBoxButtons.OK);
 		}
@@ -240,7 +240,7 @@ namespace NppPluginNET
 		{
 			if(System.IO.File.Exists(path))
 			{
-				Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_DOOPEN, 260, path);
+				Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_DOOPEN, Win32.MAX_PATH, path);
 
 				// Line is one-based and SCI_GOTOLINE is zero-based, hence line-1. A line of 0 or
 				// less opens the file without moving the caret.

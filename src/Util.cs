@@ -243,17 +243,17 @@ namespace NppPluginNET
             if (diskSpace > GiB)
             {
                 postfix = "GiB";
-                value = Math.Round((decimal)(diskSpace / 1073741824.0), 3).ToString();
+                value = Math.Round((decimal)((double)diskSpace / GiB), 3).ToString();
             }
             else if (diskSpace > MiB)
             {
                 postfix = "MiB";
-                value = Math.Round((decimal)(diskSpace / 1048576.0), 3).ToString();
+                value = Math.Round((decimal)((double)diskSpace / MiB), 3).ToString();
             }
             else if (diskSpace > KiB)
             {
                 postfix = "KiB";
-                value = Math.Round((decimal)(diskSpace / 1024.0), 3).ToString();
+                value = Math.Round((decimal)((double)diskSpace / KiB), 3).ToString();
             }
 
             return value + " " + postfix;
@@ -689,7 +689,7 @@ System error: ""{1}""";
 
                 if (File.Exists(fp))
                 {
-                    Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_DOOPEN, 260, fp);
+                    Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_DOOPEN, Win32.MAX_PATH, fp);
                     Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_MENUCOMMAND, 0, NppMenuCmd.IDM_VIEW_GOTO_NEW_INSTANCE);
                 }
                 else
@@ -707,7 +707,7 @@ System error: ""{1}""";
             {
                 case ProjectFileType.Directory:
                 case ProjectFileType.File:
-                    Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_DOOPEN, 260, pfi.FilePath);
+                    Win32.SendMessage(PluginBase.Npp, NppMsg.NPPM_DOOPEN, Win32.MAX_PATH, pfi.FilePath);
                     break;
                 case ProjectFileType.Virtual:
                     foreach (ProjectFileItem pi in pfi.Items)
