@@ -856,8 +856,7 @@ namespace NppPluginNET
             c_ListViewInfo.Items.Add(new ListViewItem(new string[] {"Date Modified",""}));
 
             //Set names
-            int i = 0;
-            for (i = 0; i < c_ListViewInfo.Items.Count; ++i)
+            for (int i = 0; i < c_ListViewInfo.Items.Count; ++i)
             {
                 // Each row's Name keeps its caption, so the info setters can restore a label they
                 // blanked, and the copy commands can print it.
@@ -1539,7 +1538,7 @@ namespace NppPluginNET
                     (newsPfLvl || newsIfLvl))
                 {
                     //let user know if the copy or move op will clobber existing files with the same path
-                    var clobberOp = sameFilePath && move != false &&
+                    var clobberOp = sameFilePath && move &&
                         MessageBox.Show("The source path exists in the destination. Remove source from parent?",
                         "Confirm?", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
 
@@ -1608,7 +1607,7 @@ namespace NppPluginNET
                         switch (pi.FileType)
                         {
                             case ProjectFileType.Directory:
-                                canCopy = sameFilePath == false ||
+                                canCopy = !sameFilePath ||
                                     MessageBox.Show("The source name exists in the destination. Overwrite?",
                                     "Confirm?", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
 
@@ -1638,7 +1637,7 @@ namespace NppPluginNET
                                 return null;
 
                             case ProjectFileType.File:
-                                canCopy = sameFilePath == false ||
+                                canCopy = !sameFilePath ||
                                     MessageBox.Show("The source name exists in the destination. Overwrite?",
                                     "Confirm?", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
 
@@ -2215,7 +2214,7 @@ namespace NppPluginNET
                     // Indexes Nodes[0] when nothing is selected, so at least one project must be
                     // loaded.
                     var c = (c_Tree.SelectedNode == null ? c_Tree.Nodes[0] : c_Tree.SelectedNode);
-                    _RefreshItem(c, (c.Tag is ProjectFile) ? false : true);
+                    _RefreshItem(c, !(c.Tag is ProjectFile));
                     break;
 
                 case RefreshType.Project:
@@ -2245,12 +2244,12 @@ namespace NppPluginNET
                     if (m_selected.Count > 0)
                     {
                         foreach (var s in m_selected)
-                            _RefreshItem(s, (s.Tag is ProjectFile) ? false : true);
+                            _RefreshItem(s, !(s.Tag is ProjectFile));
                     }
                     else
                     {
                         var n = (c_Tree.SelectedNode == null ? c_Tree.Nodes[0] : c_Tree.SelectedNode);
-                        _RefreshItem(n, (n.Tag is ProjectFile) ? false : true);
+                        _RefreshItem(n, !(n.Tag is ProjectFile));
                     }
                     break;
 
@@ -3151,7 +3150,7 @@ namespace NppPluginNET
             TreeNode n = c_Tree.SelectedNode;
             // A right click on empty space leaves the current selection in place, because
             // MouseDown changes it only when there is a node under the pointer.
-            var hasSelectedNode = !(n == null);
+            var hasSelectedNode = (n != null);
             var selectedIsItem = (hasSelectedNode && n.Tag != null);
 
             c_ContextMenuStrip.Items.Remove(c_MenuProjects);
@@ -3443,7 +3442,7 @@ namespace NppPluginNET
                 return;
 
             m_checksort = true;
-            if (sender == (Object)c_MenuSortName)
+            if (sender == c_MenuSortName)
             {
                 c_MenuSortName.Checked = true;
                 c_MenuSortType.Checked = false;
@@ -3451,7 +3450,7 @@ namespace NppPluginNET
                 c_MenuSortSize.Checked = false;
                 Util.NodeSorter.NodeSortType = Util.NodeSorter.SortType.Name;
             }
-            else if (sender == (Object)c_MenuSortType)
+            else if (sender == c_MenuSortType)
             {
                 c_MenuSortName.Checked = false;
                 c_MenuSortType.Checked = true;
@@ -3459,7 +3458,7 @@ namespace NppPluginNET
                 c_MenuSortSize.Checked = false;
                 Util.NodeSorter.NodeSortType = Util.NodeSorter.SortType.Extension;
             }
-            else if (sender == (Object)c_MenuSortDate)
+            else if (sender == c_MenuSortDate)
             {
                 c_MenuSortName.Checked = false;
                 c_MenuSortType.Checked = false;
@@ -3467,7 +3466,7 @@ namespace NppPluginNET
                 c_MenuSortSize.Checked = false;
                 Util.NodeSorter.NodeSortType = Util.NodeSorter.SortType.DateModified;
             }
-            else if (sender == (Object)c_MenuSortSize)
+            else if (sender == c_MenuSortSize)
             {
                 c_MenuSortName.Checked = false;
                 c_MenuSortType.Checked = false;
@@ -3475,13 +3474,13 @@ namespace NppPluginNET
                 c_MenuSortSize.Checked = true;
                 Util.NodeSorter.NodeSortType = Util.NodeSorter.SortType.Size;
             }
-            else if (sender == (Object)c_MenuSortOrdNorm)
+            else if (sender == c_MenuSortOrdNorm)
             {
                 c_MenuSortOrdNorm.Checked = true;
                 c_MenuSortOrdRev.Checked = false;
                 Util.NodeSorter.NodeSortOrder = Util.NodeSorter.SortOrder.Normal;
             }
-            else if (sender == (Object)c_MenuSortOrdRev)
+            else if (sender == c_MenuSortOrdRev)
             {
                 c_MenuSortOrdNorm.Checked = false;
                 c_MenuSortOrdRev.Checked = true;

@@ -303,7 +303,7 @@ namespace NppPluginNET
 								tn = tl[0].Nodes.Add(r.Line.ToString(), r.Text);
 								tn.Tag = r;
                                 this._scount++;
-								((TreeNode)tl[0]).Text = string.Format("{0} ({1} results)", r.FilePath, tl[0].Nodes.Count);
+								tl[0].Text = string.Format("{0} ({1} results)", r.FilePath, tl[0].Nodes.Count);
 							}
 						}
 						else
@@ -571,7 +571,7 @@ namespace NppPluginNET
             // and empty the same way.
             if (!string.IsNullOrEmpty(search) && System.IO.File.Exists(p.FilePath))
             {
-                List<SearchResult> results = new List<SearchResult>();
+                List<SearchResult> results;
 
                 if (regex)
                 {
