@@ -78,7 +78,7 @@ namespace NppPluginNET
         private System.Windows.Forms.ToolStripMenuItem c_MenuSortType;
         private System.Windows.Forms.ToolStripMenuItem c_MenuSortDate;
         private System.Windows.Forms.ToolStripMenuItem c_MenuSortSize;
-        private System.Windows.Forms.ToolStripSeparator toolStripMenuItem1;
+        private System.Windows.Forms.ToolStripSeparator c_MenuSortSeparator;
         private System.Windows.Forms.ToolStripMenuItem c_MenuSortOrdNorm;
         private System.Windows.Forms.ToolStripMenuItem c_MenuSortOrdRev;
         private System.Windows.Forms.ToolStripButton c_ButtonRecentProject;
@@ -162,7 +162,7 @@ namespace NppPluginNET
             this.c_MenuSortType = new System.Windows.Forms.ToolStripMenuItem();
             this.c_MenuSortDate = new System.Windows.Forms.ToolStripMenuItem();
             this.c_MenuSortSize = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripSeparator();
+            this.c_MenuSortSeparator = new System.Windows.Forms.ToolStripSeparator();
             this.c_MenuSortOrdNorm = new System.Windows.Forms.ToolStripMenuItem();
             this.c_MenuSortOrdRev = new System.Windows.Forms.ToolStripMenuItem();
             this.c_MenuRefresh = new System.Windows.Forms.ToolStripMenuItem();
@@ -344,7 +344,7 @@ namespace NppPluginNET
             this.c_MenuSortType,
             this.c_MenuSortDate,
             this.c_MenuSortSize,
-            this.toolStripMenuItem1,
+            this.c_MenuSortSeparator,
             this.c_MenuSortOrdNorm,
             this.c_MenuSortOrdRev});
             this.c_MenuSort.Name = "c_MenuSort";
@@ -373,8 +373,8 @@ namespace NppPluginNET
             this.c_MenuSortSize.Size = new System.Drawing.Size(140, 22);
             this.c_MenuSortSize.Text = "Size";
 
-            this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-            this.toolStripMenuItem1.Size = new System.Drawing.Size(137, 6);
+            this.c_MenuSortSeparator.Name = "c_MenuSortSeparator";
+            this.c_MenuSortSeparator.Size = new System.Drawing.Size(137, 6);
 
             this.c_MenuSortOrdNorm.Checked = true;
             this.c_MenuSortOrdNorm.CheckOnClick = true;
@@ -1498,10 +1498,10 @@ namespace NppPluginNET
             {
                 var pi = (ProjectFileItem)onode.Tag;
                 var parent = onode.Parent;
-                var parentsPfLvl = (parent.Tag is ProjectFile);
-                var parentsIfLvl = (!parentsPfLvl && (parent.Tag is ProjectFileItem && ((ProjectFileItem)parent.Tag).FileType == ProjectFileType.Virtual));
-                var newsPfLvl = (node_to.Tag is ProjectFile);
-                var newsIfLvl = (!newsPfLvl && (node_to.Tag is ProjectFileItem && ((ProjectFileItem)node_to.Tag).FileType == ProjectFileType.Virtual));
+                var parentIsProject = (parent.Tag is ProjectFile);
+                var parentIsVirtual = (!parentIsProject && (parent.Tag is ProjectFileItem && ((ProjectFileItem)parent.Tag).FileType == ProjectFileType.Virtual));
+                var destIsProject = (node_to.Tag is ProjectFile);
+                var destIsVirtual = (!destIsProject && (node_to.Tag is ProjectFileItem && ((ProjectFileItem)node_to.Tag).FileType == ProjectFileType.Virtual));
                 var sameFilePath = false;
 
                 // sameFilePath records whether the destination already lists an item with this
@@ -1517,8 +1517,8 @@ namespace NppPluginNET
                 }
 
                 //If the parent is a real directory and destination is a project or virtual folder
-                if (!parentsPfLvl && ((ProjectFileItem)onode.Parent.Tag).FileType == ProjectFileType.Directory &&
-                    (newsPfLvl || ((ProjectFileItem)node_to.Tag).FileType == ProjectFileType.Virtual))
+                if (!parentIsProject && ((ProjectFileItem)onode.Parent.Tag).FileType == ProjectFileType.Directory &&
+                    (destIsProject || ((ProjectFileItem)node_to.Tag).FileType == ProjectFileType.Virtual))
                 {
                     _AddProjectItem(node_to, pi);
                     _SaveProjectFile(node_to);
@@ -1527,15 +1527,15 @@ namespace NppPluginNET
 
                 //Block users from adding virtual DIRECTORIES to windows directories
                 if (pi.FileType == ProjectFileType.Virtual &&
-                    !newsPfLvl &&
+                    !destIsProject &&
                     ((ProjectFileItem)node_to.Tag).FileType == ProjectFileType.Directory)
                 {
                     return "Virtual Directories can only be added to Projects or other Virtual Directories.";
                 }
 
                 //If sources parent is a virtual FILE/PROJECT
-                if ((parentsPfLvl || parentsIfLvl) &&
-                    (newsPfLvl || newsIfLvl))
+                if ((parentIsProject || parentIsVirtual) &&
+                    (destIsProject || destIsVirtual))
                 {
                     //let user know if the copy or move op will clobber existing files with the same path
                     var clobberOp = sameFilePath && move &&
@@ -1550,7 +1550,7 @@ namespace NppPluginNET
                             // Removal from the source happens first and the source project is
                             // saved before the item is added to the destination. When both nodes
                             // are in the same project, that project is saved twice.
-                            if (parentsPfLvl)
+                            if (parentIsProject)
                                 ((ProjectFile)parent.Tag).ProjectFileItems.Remove(pi);
                             else
                                 ((ProjectFileItem)parent.Tag).Items.Remove(pi);
@@ -1570,8 +1570,8 @@ namespace NppPluginNET
                 }
 
                 //If source is a virtual FILE/PROJECT (only file can hit this if)
-                if ((parentsIfLvl || parentsPfLvl) &&
-                    !newsPfLvl && ((ProjectFileItem)node_to.Tag).FileType == ProjectFileType.Directory)
+                if ((parentIsVirtual || parentIsProject) &&
+                    !destIsProject && ((ProjectFileItem)node_to.Tag).FileType == ProjectFileType.Directory)
                 {
                     //Get dest path info
                     var dest = ((ProjectFileItem)node_to.Tag).FilePath;
@@ -1673,7 +1673,7 @@ namespace NppPluginNET
                                 if (MessageBox.Show("The source's parent is virtual. Move source to new location on disk and remove from virtual parent?",
                                     "Confirm?", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                                 {
-                                    if (parentsPfLvl)
+                                    if (parentIsProject)
                                         ((ProjectFile)parent.Tag).ProjectFileItems.Remove(pi);
                                     else
                                         ((ProjectFileItem)parent.Tag).Items.Remove(pi);
@@ -1720,7 +1720,7 @@ namespace NppPluginNET
                                 if (MessageBox.Show("The source path exists in the destination. Remove source from parent?",
                                    "Confirm?", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                                 {
-                                    if (parentsPfLvl)
+                                    if (parentIsProject)
                                         ((ProjectFile)parent.Tag).ProjectFileItems.Remove(pi);
                                     else
                                         ((ProjectFileItem)parent.Tag).Items.Remove(pi);
@@ -1736,7 +1736,7 @@ namespace NppPluginNET
                 }
 
                 //If destination and source are both FS
-                if (!parentsPfLvl && ((ProjectFileItem)parent.Tag).FileType == ProjectFileType.Directory && !newsPfLvl && ((ProjectFileItem)node_to.Tag).FileType == ProjectFileType.Directory)
+                if (!parentIsProject && ((ProjectFileItem)parent.Tag).FileType == ProjectFileType.Directory && !destIsProject && ((ProjectFileItem)node_to.Tag).FileType == ProjectFileType.Directory)
                 {
                     //Get dest path info
                     var dest = ((ProjectFileItem)node_to.Tag).FilePath;
@@ -1771,7 +1771,7 @@ namespace NppPluginNET
                         //Move source to new global location; a copy leaves it where it is
                         if (move)
                         {
-                            if (parentsPfLvl)
+                            if (parentIsProject)
                                 ((ProjectFile)parent.Tag).ProjectFileItems.Remove(pi);
                             else
                                 ((ProjectFileItem)parent.Tag).Items.Remove(pi);
@@ -1860,9 +1860,9 @@ namespace NppPluginNET
         /// </summary>
         private void _RemoveNode(TreeNode t, bool dotree, bool save, bool is_delete)
         {
-            var onlvl = (t != null && t.Level > 0);
+            var isItem = (t != null && t.Level > 0);
 
-            if (onlvl)
+            if (isItem)
             {
                 var pi = (ProjectFileItem)t.Tag;
 
@@ -1889,7 +1889,7 @@ namespace NppPluginNET
             {
                 if (is_delete)
                 {
-                    if (onlvl)
+                    if (isItem)
                         _SaveProjectFile(t);
                 }
                 else
@@ -2034,20 +2034,20 @@ namespace NppPluginNET
                 TreeNode n = c_Tree.SelectedNode;
 
                 isProj = (n.Tag is ProjectFile);
-                var n1 = (isProj ? ((ProjectFile)n.Tag).Name : ((ProjectFileItem)n.Tag).Name);
-                var n2 = (isProj ? ((ProjectFile)n.Tag).FilePath : ((ProjectFileItem)n.Tag).FilePath);
-                var cq = "Remove " + (isProj ? "project {0}?" : "{0} from the project?");
-                var cq1 = String.Format(cq, n1);
+                var name = (isProj ? ((ProjectFile)n.Tag).Name : ((ProjectFileItem)n.Tag).Name);
+                var path = (isProj ? ((ProjectFile)n.Tag).FilePath : ((ProjectFileItem)n.Tag).FilePath);
+                var format = "Remove " + (isProj ? "project {0}?" : "{0} from the project?");
+                var question = String.Format(format, name);
 
-                if (is_delete || MessageBox.Show(cq1, cap, btns) == DialogResult.Yes)
+                if (is_delete || MessageBox.Show(question, cap, btns) == DialogResult.Yes)
                 {
                     if (is_delete)
                     {
                         if (!_RemoveNodeFromDisk(n))
                         {
-                            cq1 = "Could not remove " + n2 + " from disk." + Environment.NewLine + " Continue with removal "
+                            question = "Could not remove " + path + " from disk." + Environment.NewLine + " Continue with removal "
                                 + (isProj ? "of" : "from") + " project?";
-                            goforth = (MessageBox.Show(cq1, cap, btns) == DialogResult.Yes);
+                            goforth = (MessageBox.Show(question, cap, btns) == DialogResult.Yes);
                         }
                     }
 
@@ -2161,16 +2161,16 @@ namespace NppPluginNET
 
                 if (pf.FileType == ProjectFileType.File)
                 {
-                    var fbd = new OpenFileDialog();
-                    fbd.CheckFileExists = true;
-                    fbd.Filter = "*|*";
-                    fbd.Multiselect = false;
-                    fbd.RestoreDirectory = true;
-                    fbd.Title = "Select the new path of the file";
+                    var ofd = new OpenFileDialog();
+                    ofd.CheckFileExists = true;
+                    ofd.Filter = "*|*";
+                    ofd.Multiselect = false;
+                    ofd.RestoreDirectory = true;
+                    ofd.Title = "Select the new path of the file";
 
-                    if (fbd.ShowDialog() == DialogResult.OK)
+                    if (ofd.ShowDialog() == DialogResult.OK)
                     {
-                        Util.SetNodePath(n, pf, fbd.FileName, new FileInfo(fbd.FileName).Name);
+                        Util.SetNodePath(n, pf, ofd.FileName, new FileInfo(ofd.FileName).Name);
                         n.BackColor = c_Tree.BackColor;
 
                         _SaveProjectFile(n);
@@ -3009,11 +3009,11 @@ namespace NppPluginNET
                                     {
                                         if (dmove)
                                         {
-                                            ftype = Path.Combine(((ProjectFileItem)node_to.Tag).FilePath, Path.GetFileName(t));
+                                            var dpath = Path.Combine(((ProjectFileItem)node_to.Tag).FilePath, Path.GetFileName(t));
 
                                             // The item already sits in the target folder, so the
                                             // move is refused rather than moving it onto itself.
-                                            if (ftype == t)
+                                            if (dpath == t)
                                             {
                                                 errors.Add(String.Format("Cannot move file onto itself: {0}", t));
                                             }
@@ -3021,10 +3021,10 @@ namespace NppPluginNET
                                             {
                                                 try
                                                 {
-                                                    Microsoft.VisualBasic.FileIO.FileSystem.MoveFile(t, ftype, Microsoft.VisualBasic.FileIO.UIOption.AllDialogs, Microsoft.VisualBasic.FileIO.UICancelOption.ThrowException);
+                                                    Microsoft.VisualBasic.FileIO.FileSystem.MoveFile(t, dpath, Microsoft.VisualBasic.FileIO.UIOption.AllDialogs, Microsoft.VisualBasic.FileIO.UICancelOption.ThrowException);
                                                     System.Threading.Thread.Sleep(50);
-                                                    if (File.Exists(ftype))
-                                                        c_Tree.SelectedNode = _AddFile(node_to, ftype, true);
+                                                    if (File.Exists(dpath))
+                                                        c_Tree.SelectedNode = _AddFile(node_to, dpath, true);
                                                 }
                                                 catch (Exception er)
                                                 {
@@ -3040,9 +3040,9 @@ namespace NppPluginNET
                                     {
                                         if (dmove)
                                         {
-                                            ftype = Path.Combine(((ProjectFileItem)node_to.Tag).FilePath, Path.GetFileName(t));
+                                            var dpath = Path.Combine(((ProjectFileItem)node_to.Tag).FilePath, Path.GetFileName(t));
 
-                                            if (ftype == t)
+                                            if (dpath == t)
                                             {
                                                 errors.Add(String.Format("Cannot move file onto itself: {0}", t));
                                             }
@@ -3050,10 +3050,10 @@ namespace NppPluginNET
                                             {
                                                 try
                                                 {
-                                                    Microsoft.VisualBasic.FileIO.FileSystem.MoveDirectory(t, ftype, Microsoft.VisualBasic.FileIO.UIOption.AllDialogs, Microsoft.VisualBasic.FileIO.UICancelOption.ThrowException);
+                                                    Microsoft.VisualBasic.FileIO.FileSystem.MoveDirectory(t, dpath, Microsoft.VisualBasic.FileIO.UIOption.AllDialogs, Microsoft.VisualBasic.FileIO.UICancelOption.ThrowException);
                                                     System.Threading.Thread.Sleep(50);
-                                                    if (Directory.Exists(ftype))
-                                                            c_Tree.SelectedNode = _AddFolder(node_to, ftype, true);
+                                                    if (Directory.Exists(dpath))
+                                                            c_Tree.SelectedNode = _AddFolder(node_to, dpath, true);
                                                 }
                                                 catch (Exception er)
                                                 {
@@ -3217,8 +3217,8 @@ namespace NppPluginNET
             else if (selectedIsItem)
             {
                 var dirExists = false;
-                var sPf = false;
-                ProjectFileItem sPfItm = null;
+                var selectedIsFileItem = false;
+                ProjectFileItem selectedItem = null;
 
                 if (n.Tag is ProjectFile)
                 {
@@ -3243,12 +3243,12 @@ namespace NppPluginNET
                 }
                 else
                 {
-                    sPfItm = ((ProjectFileItem)n.Tag);
-                    sPf = true;
+                    selectedItem = ((ProjectFileItem)n.Tag);
+                    selectedIsFileItem = true;
 
-                    if (sPfItm.FileType == ProjectFileType.File)
+                    if (selectedItem.FileType == ProjectFileType.File)
                     {
-                        dirExists = File.Exists(sPfItm.FilePath);
+                        dirExists = File.Exists(selectedItem.FilePath);
 
                         if (dirExists)
                         {
@@ -3259,8 +3259,8 @@ namespace NppPluginNET
                     }
                     else
                     {
-                        dirExists = Directory.Exists(sPfItm.FilePath);
-                        c_MenuRefresh.Text = String.Format("Refresh {0}Folder", (sPfItm.FileType == ProjectFileType.Virtual ? "Virtual " : ""));
+                        dirExists = Directory.Exists(selectedItem.FilePath);
+                        c_MenuRefresh.Text = String.Format("Refresh {0}Folder", (selectedItem.FileType == ProjectFileType.Virtual ? "Virtual " : ""));
                         c_MenuRefresh.Tag = RefreshType.Current;
                         c_MenuRefresh.ToolTipText = ToolTips.RefreshCur;
 
@@ -3279,14 +3279,14 @@ namespace NppPluginNET
                         c_MenuAdd.DropDownItems.AddRange(m_menuAddItems);
 
                         //Virtual folders cannot be added to real directories
-                        if (sPfItm.FileType == ProjectFileType.Directory)
+                        if (selectedItem.FileType == ProjectFileType.Directory)
                         {
                             c_MenuAdd.DropDownItems.Remove(c_MenuAddVFldr);
                         }
 
                         c_ContextMenuStrip.Items.Add(c_MenuAdd);
 
-                        if (dirExists || sPfItm.FileType == ProjectFileType.Virtual)
+                        if (dirExists || selectedItem.FileType == ProjectFileType.Virtual)
                             c_ContextMenuStrip.Items.Add(c_MenuRename);
                     }
                 }
@@ -3294,22 +3294,22 @@ namespace NppPluginNET
                 if (n.Nodes.Count > 0)
                     c_ContextMenuStrip.Items.Add(c_MenuExCol);
 
-                if (sPf)
+                if (selectedIsFileItem)
                 {
                     //Disable open item when no files exist
-                    if ((sPfItm.FileType == ProjectFileType.Virtual && sPfItm.Items.Count > 0) ||
-                        (sPfItm.FileType != ProjectFileType.Virtual && dirExists))
+                    if ((selectedItem.FileType == ProjectFileType.Virtual && selectedItem.Items.Count > 0) ||
+                        (selectedItem.FileType != ProjectFileType.Virtual && dirExists))
                     {
                         c_ContextMenuStrip.Items.Add(c_MenuOpenItem);
 
-                        if (sPfItm.FileType == ProjectFileType.File)
+                        if (selectedItem.FileType == ProjectFileType.File)
                             if (dirExists)
                                 c_ContextMenuStrip.Items.Add(c_MenuOpenInNewInstance);
                     }
                 }
 
                 // Search and Properties need an existing path or a virtual folder.
-                if (dirExists || (sPf && sPfItm.FileType == ProjectFileType.Virtual))
+                if (dirExists || (selectedIsFileItem && selectedItem.FileType == ProjectFileType.Virtual))
                 {
                     c_ContextMenuStrip.Items.Add(c_MenuSearch);
                     c_ContextMenuStrip.Items.Add(c_MenuProperties);
@@ -3317,7 +3317,7 @@ namespace NppPluginNET
 
                 // Relink is offered only for missing files and real folders.
                 if (!dirExists)
-                    if (sPf && sPfItm.FileType != ProjectFileType.Virtual)
+                    if (selectedIsFileItem && selectedItem.FileType != ProjectFileType.Virtual)
                         c_ContextMenuStrip.Items.Add(c_MenuRelink);
 
                 c_ContextMenuStrip.Items.Add(c_MenuRemove);

@@ -264,12 +264,12 @@ namespace NppPluginNET
 			this.c_LabelFile.Text = f;
 		}
 
-		private delegate void DelegateSearchFromAddResult(List<SearchResult> res);
+		private delegate void DelegateSearchFormAddResult(List<SearchResult> res);
 		private void _SearchFormAddResult(List<SearchResult> res)
 		{
 			if(this.InvokeRequired)
 			{
-				this.Invoke(new DelegateSearchFromAddResult(this._SearchFormAddResult), res);
+				this.Invoke(new DelegateSearchFormAddResult(this._SearchFormAddResult), res);
 				return;
 			}
 
