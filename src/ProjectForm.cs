@@ -136,7 +136,6 @@ namespace NppPluginNET
 
         private void InitializeComponent()
         {
-            //DesignerGridLayout
             components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(NppPluginNET.ProjectForm));
             this.c_ContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
@@ -219,7 +218,6 @@ namespace NppPluginNET
             this.c_ContextMenuInfo.SuspendLayout();
             this.SuspendLayout();
 
-            //DesignerLayout
             this.c_ContextMenuStrip.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.c_ContextMenuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.c_MenuProjects,
@@ -700,7 +698,6 @@ namespace NppPluginNET
             this.c_MenuCopyAll.Text = "Copy All";
             this.c_MenuCopyAll.Click += new System.EventHandler(this.c_MenuCopyAll_Click);
 
-            //ExtraLayout
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(369, 341);
