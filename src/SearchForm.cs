@@ -396,10 +396,12 @@ namespace NppPluginNET
 					}
 					catch(Exception ex)
 					{
-						// An exception aborts only the current root and is shown to the user. The
-						// remaining roots are still searched and _Complete still runs.
+						// An exception aborts only the current root and is shown to the user, unless
+						// the search was cancelled. The remaining roots are still searched and
+						// _Complete still runs.
 						Console.Error.WriteLine(ex.ToString());
-						this.BeginInvoke((MethodInvoker)delegate { MessageBox.Show(this, ex.Message, "Search error", MessageBoxButtons.OK); });
+						if (!this._stopreq)
+							this.BeginInvoke((MethodInvoker)delegate { MessageBox.Show(this, ex.Message, "Search error", MessageBoxButtons.OK); });
 					}
 				}
 			}

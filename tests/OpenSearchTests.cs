@@ -138,6 +138,21 @@ namespace NppPluginNET.Tests
                 Its.Click(sf, "c_MenuClearResults_Click");
                 Assert.True(Ui.WaitFor(() => !sf.IsRunning));
                 Assert.Equal("Close", Its.Get<Button>(sf, "c_ButtonCancel").Text);
+
+                // A cancel that has to abort the worker, here in an expression that backtracks
+                // for minutes, shows no error.
+                File.WriteAllText(a, new string('a', 40));
+                Its.Get<TextBox>(sf, "c_TextBoxFind").Text = "(a+)+b";
+                Its.Get<CheckBox>(sf, "c_CheckBoxUseRegEx").Checked = true;
+                using (var d = new Dialogs())
+                {
+                    Its.Click(sf, "c_ButtonOK_Click");
+                    Ui.Pump(200);
+                    Its.Click(sf, "c_ButtonCancel_Click");
+                    Assert.True(Ui.WaitFor(() => !Its.Get<Thread>(sf, "_thread").IsAlive));
+                    Ui.Pump(200);
+                    Assert.Empty(d.Shown);
+                }
                 sf.Dispose();
             });
         }
